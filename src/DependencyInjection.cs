@@ -8,6 +8,7 @@ using QUAMENIX.Infrastructure.DataAccess.EntityFramework.UnitOfWorks;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Pomelo.EntityFrameworkCore.MySql.Infrastructure;
 
 namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework;
 
@@ -48,7 +49,12 @@ public static class DependencyInjection
         }, ServiceLifetime.Scoped, ServiceLifetime.Scoped);
 
         // Register BaseDbContext as scoped service
-        services.AddScoped<BaseDbContext>(provider => provider.GetService<TContext>()!);
+        services.AddScoped<BaseDbContext>(provider =>
+        {
+            var context = provider.GetService<TContext>()!;
+            contextConfiguration?.Invoke(context);
+            return context;
+        });
 
         // The scoped BaseDbContext alias resolves to the same TContext instance within a scope, so
         // repositories and the unit of work share one change tracker.
@@ -125,6 +131,7 @@ public static class DependencyInjection
                 options.UseMySql(config.ConnectionString, ServerVersion.AutoDetect(config.ConnectionString), mysqlOptions =>
                 {
                     mysqlOptions.CommandTimeout(config.CommandTimeout);
+                    mysqlOptions.SchemaBehavior(MySqlSchemaBehavior.Ignore);
                 });
                 break;
 

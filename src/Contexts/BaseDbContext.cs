@@ -1,7 +1,6 @@
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Auth;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Domain;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Entities;
-using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Interceptors;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -90,19 +89,24 @@ namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Contexts
         }
 
         /// <summary>
-        /// Switches queries to tracking all returned entities
+        /// Whether repository queries apply the global query filters; on by default.
+        /// </summary>
+        public bool GlobalQueryFiltersEnabled { get; private set; } = true;
+
+        /// <summary>
+        /// Makes repository queries ignore the global query filters, so soft-deleted rows are found
         /// </summary>
         public virtual void DisableGlobalQueryFilters()
         {
-            ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.TrackAll;
+            GlobalQueryFiltersEnabled = false;
         }
 
         /// <summary>
-        /// Switches queries back to no tracking
+        /// Makes repository queries apply the global query filters again
         /// </summary>
         public virtual void EnableGlobalQueryFilters()
         {
-            ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
+            GlobalQueryFiltersEnabled = true;
         }
     }
 

@@ -12,8 +12,9 @@ namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Auth
 internal sealed class IdentityUserLoginConfiguration : IEntityTypeConfiguration<IdentityUserLogin<string>>
 {
     /// <summary>
-    /// Only the table and schema are set; keys and columns stay as Identity defines them.
+    /// Sets the table and schema, and Identity's composite key (LoginProvider, ProviderKey), which
+    /// no IdentityDbContext defines here; the columns stay as Identity defines them.
     /// </summary>
     public void Configure(EntityTypeBuilder<IdentityUserLogin<string>> modelBuilder) =>
-        modelBuilder.ToTable(TableNames.IdentityUserLogin, SchemaNames.Auth);
+        modelBuilder.ToTable(TableNames.IdentityUserLogin, SchemaNames.Auth).HasKey(l => new { l.LoginProvider, l.ProviderKey });
 }

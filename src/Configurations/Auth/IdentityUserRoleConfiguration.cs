@@ -12,8 +12,8 @@ internal sealed class IdentityUserRoleConfiguration : IEntityTypeConfiguration<I
 {
     /// <summary>
     /// The table name comes from TableNames, so renaming it there renames the table in the next
-    /// migration.
+    /// migration. The key is Identity's composite (UserId, RoleId).
     /// </summary>
     public void Configure(EntityTypeBuilder<IdentityUserRole<string>> modelBuilder) =>
-        modelBuilder.ToTable(TableNames.IdentityUserRole, SchemaNames.Auth);
+        modelBuilder.ToTable(TableNames.IdentityUserRole, SchemaNames.Auth).HasKey(r => new { r.UserId, r.RoleId });
 }

@@ -11,8 +11,9 @@ namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Auth
 internal sealed class IdentityUserTokenConfiguration : IEntityTypeConfiguration<IdentityUserToken<string>>
 {
     /// <summary>
-    /// Only the table name and schema change; the token key and columns keep Identity's mapping.
+    /// Sets the table name and schema, and Identity's composite key (UserId, LoginProvider, Name);
+    /// the columns keep Identity's mapping.
     /// </summary>
     public void Configure(EntityTypeBuilder<IdentityUserToken<string>> modelBuilder) =>
-        modelBuilder.ToTable(TableNames.IdentityUserToken, SchemaNames.Auth);
+        modelBuilder.ToTable(TableNames.IdentityUserToken, SchemaNames.Auth).HasKey(t => new { t.UserId, t.LoginProvider, t.Name });
 }
