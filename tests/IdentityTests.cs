@@ -1,4 +1,5 @@
 using System.Buffers.Binary;
+using System.Security.Claims;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.Extensions.DependencyInjection;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework;
@@ -36,6 +37,16 @@ public class IdentityTests
         Assert.False(await users.IsLockedOutAsync(user));
         await users.AccessFailedAsync(user);
         Assert.True(await users.IsLockedOutAsync(user));
+
+        // A replaced claim is a row that the store loads and changes.
+        await users.AddClaimAsync(user, new Claim("level", "1"));
+        await users.ReplaceClaimAsync(user, new Claim("level", "1"), new Claim("level", "2"));
+        using (var reader = provider.CreateScope())
+        {
+            var readUsers = reader.ServiceProvider.GetRequiredService<UserManager<IdentityUserApp>>();
+            var readUser = (await readUsers.FindByNameAsync("ana"))!;
+            Assert.Equal(["2"], (await readUsers.GetClaimsAsync(readUser)).Select(c => c.Value));
+        }
 
         var context = scope.ServiceProvider.GetRequiredService<BaseDbContext>();
         Assert.Same(scope.ServiceProvider.GetRequiredService<FullContext>(), context);

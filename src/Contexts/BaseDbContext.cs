@@ -14,13 +14,14 @@ namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Contexts
     {
         /// <summary>
         /// Queries are no-tracking by default, so returned entities are not saved unless they are
-        /// attached or tracking is switched on. With lazy loading off, navigations such as
-        /// DomainValues stay empty unless they are included.
+        /// attached or tracking is switched on. Contexts with the identity tables track queries, as
+        /// the Identity stores save changes to the claims they load. With lazy loading off,
+        /// navigations such as DomainValues stay empty unless they are included.
         /// </summary>
         protected BaseDbContext(DbContextOptions options) : base(options)
         {
             ChangeTracker.LazyLoadingEnabled = false;
-            ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
+            ChangeTracker.QueryTrackingBehavior = IsIdentityEntitiesEnabled() ? QueryTrackingBehavior.TrackAll : QueryTrackingBehavior.NoTracking;
         }
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)
