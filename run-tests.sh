@@ -9,6 +9,9 @@ if ! command -v pg_ctlcluster >/dev/null || ! command -v mariadbd >/dev/null; th
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq postgresql mariadb-server >/dev/null
 fi
+# A machine restored from a snapshot may keep a stopped server's socket lock, naming a process
+# id that another program now holds; PostgreSQL would then refuse to start.
+pg_isready -q -h localhost || rm -f /var/run/postgresql/.s.PGSQL.*.lock
 service postgresql start
 service mariadb start
 for _ in $(seq 30); do pg_isready -q -h localhost && break; sleep 1; done
