@@ -1,3 +1,4 @@
+using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Constants;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
@@ -18,7 +19,7 @@ namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Auth
         {
             // Only the name and schema change, which puts the table in Auth alongside the other
             // Identity tables; the rest of the default Identity mapping is kept.
-            modelBuilder.ToTable("RoleClaims", "Auth");
+            modelBuilder.ToTable(TableNames.IdentityRoleClaim, SchemaNames.Auth);
         }
     }
 }

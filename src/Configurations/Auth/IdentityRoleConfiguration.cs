@@ -1,3 +1,4 @@
+using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Constants;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
@@ -17,7 +18,7 @@ namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Auth
         public void Configure(EntityTypeBuilder<IdentityRole> modelBuilder)
         {
             // Only the name and schema change; the default Identity mapping for roles is kept.
-            modelBuilder.ToTable("Roles", "Auth");
+            modelBuilder.ToTable(TableNames.IdentityRole, SchemaNames.Auth);
         }
     }
 }

@@ -1,3 +1,4 @@
+using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Constants;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Entities;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
@@ -24,7 +25,7 @@ namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Auth
         public void Configure(EntityTypeBuilder<IdentityUserApp> modelBuilder)
         {
             // Configure table name
-            modelBuilder.ToTable("Users", "Auth");
+            modelBuilder.ToTable(TableNames.User, SchemaNames.Auth);
 
             modelBuilder.Property(e => e.FullName)
                    .HasMaxLength(120)

@@ -1,3 +1,4 @@
+using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Constants;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Entities;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
@@ -8,7 +9,7 @@ namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Doma
     {
         public void Configure(EntityTypeBuilder<DomainValue> builder)
         {
-            builder.ToTable("DomainValues", "Core");
+            builder.ToTable(TableNames.DomainValue, SchemaNames.Core);
 
             builder.HasKey(e => e.Id);
 
