@@ -1,9 +1,7 @@
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Auth;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Domain;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Entities;
-using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Contexts
 {

@@ -2,6 +2,7 @@ using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Abstractions;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Contexts;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Factories;
 using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Interfaces;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 
 namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.UnitOfWorks;
@@ -69,14 +70,14 @@ public class UnitOfWork : IUnitOfWork
 
     public void EnableTracking()
     {
-        _context.ChangeTracker.QueryTrackingBehavior = Microsoft.EntityFrameworkCore.QueryTrackingBehavior.TrackAll;
+        _context.ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.TrackAll;
     }
 
     public void DisableTracking()
     {
         // Changes QueryTrackingBehavior on the shared context, so it affects every repository in
         // the scope until reset.
-        _context.ChangeTracker.QueryTrackingBehavior = Microsoft.EntityFrameworkCore.QueryTrackingBehavior.NoTracking;
+        _context.ChangeTracker.QueryTrackingBehavior = QueryTrackingBehavior.NoTracking;
     }
 
     public void EnableGlobalQueryFilters()

@@ -1,5 +1,3 @@
-using QUAMENIX.Infrastructure.DataAccess.EntityFramework.Factories;
-
 namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.DataBase;
 
 /// <summary>
