@@ -6,14 +6,14 @@ using Microsoft.EntityFrameworkCore.Metadata.Builders;
 namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework.Configurations.Auth
 {
     /// <summary>
-    /// Configuration for the ApplicationUser entity.
+    /// Configuration for the IdentityUserApp entity.
     /// Configures the table name, properties, indexes, and query filters.
     /// </summary>
     internal sealed class IdentityUserAppConfiguration : IEntityTypeConfiguration<IdentityUserApp>
     {
         /// <summary>
         /// Configures the entity type <see cref="IdentityUserApp"/>.
-        /// Method to configure database schema for ApplicationUser entity.
+        /// Method to configure database schema for IdentityUserApp entity.
         /// </summary>
         /// <param name="modelBuilder">The EF model builder.</param>
         /// <remarks>
