@@ -8,6 +8,7 @@ using QUAMENIX.Infrastructure.DataAccess.EntityFramework.UnitOfWorks;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using Pomelo.EntityFrameworkCore.MySql.Infrastructure;
 
 namespace QUAMENIX.Infrastructure.DataAccess.EntityFramework;
@@ -149,7 +150,7 @@ public static class DependencyInjection
         // parameter values.
         if (config.EnableSensitiveDataLogging)
         {
-            options.LogTo(Console.WriteLine, Microsoft.Extensions.Logging.LogLevel.Information);
+            options.LogTo(Console.WriteLine, LogLevel.Information);
         }
     }
 
